@@ -24,8 +24,8 @@ foreach (var (path, packageName) in collector.Paths)
 initializer.Configure(host);
 
 var immutable = args.FirstOrDefault() == "--immutable";
-var context = immutable ? new NodeContext(host, true) : NodeContext.CurrentRoot;
-var app = App.Create(NodeContext.CurrentRoot);
+var context = immutable ? new NodeContext(host, true) : host.RootContext;
+var app = App.Create(host.RootContext);
 var node = Node.Create(context);
 
 foreach (var arg in args.Skip(immutable ? 1 : 0))
@@ -42,5 +42,6 @@ IVLObject restored = Node.Create(context);
 restored = restored.With(new Dictionary<string, object> { ["Index"] = state });
 Console.WriteLine($"restored Index: {restored.ReadProperty("Index")}");
 
-foreach (IDisposable disposable in new IDisposable[] { app, node, (IDisposable)restored })
-    disposable.Dispose();
+((IDisposable)app).Dispose();
+((IDisposable)node).Dispose();
+((IDisposable)restored).Dispose();
